@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
+using Plugin.Sdk.Attributes;
+using Plugin.Sdk.Interfaces;
+using Polly;
+using Resto.Front.Api;
+using Resto.Front.Api.Data.Common;
+using Resto.Front.Api.Data.Orders;
+using Resto.Front.Api.Data.Security;
+using Resto.Front.Api.Extensions;
+using Resto.Front.Api.UI;
+using Serilog;
+
+namespace Plugin.App.EventHandlers
+{
+    [Precreation]
+    public sealed class OrderChangedHandler : IEventsHandler
+    {
+        private readonly CompositeDisposable _subscription;
+        private readonly INotificationService _notificationService;
+        private readonly IOperationService _operationService;
+        private readonly ICredentials _credentials;
+        private readonly ILogger _logger;
+        
+        public OrderChangedHandler(INotificationService notificationService, IOperationService operationService,
+            ICredentials credentials, ILogger logger)
+        {
+            _notificationService = notificationService;
+            _operationService = operationService;
+            _credentials = credentials;
+            _logger = logger;
+            
+            _subscription = new CompositeDisposable();
+            
+            // Only updates are handled. Created and removed orders are ignored.
+            _subscription.Add(_notificationService.OrderChanged.Where(
+                args => args.EventType == EntityEventType.Updated).Select(args => args.Entity).Subscribe(WhatIsCommodity));
+        }
+
+        private void SafeExtData(IOrder order)
+        {
+            
+        }
+
+        private void UserSessionChanged(IReadOnlyList<IUser> list)
+        {
+            _logger.Information("Отработала смена UserSession");
+            
+            foreach (var user in list)
+            {
+                _logger.Information("UserName: {Name}, IsSessionOpen: {IsOpen}", user.Name, user.IsSessionOpen);
+            }
+        }
+        
+        private void ChangeClosedOrderData(IOrder order)
+        {
+            // Makes up to 6 attempts: 1 plus 5 retries, 5 s apart. The thread blocks during the
+            // waits, and the last exception is rethrown.
+            Policy.Handle<Exception>().WaitAndRetry(5, _ => TimeSpan.FromSeconds(5),
+                (ex, retryTime, retryCount, _) =>
+                {
+                    if (order is IDeliveryOrder)
+                    {
+                        _logger.Error(
+                            "[ДОСТАВКА] [ПОПЫТКА {RC}] Не удалось записать в память заказа №{ON}, ex.GetType().Name: {ExName}, ex.Message: {ExMsg}",
+                            retryCount, order.Number, ex.GetType().Name, ex.Message);
+                    }
+                    else
+                    {
+                        _logger.Error(
+                            "[ЗАЛ] [ПОПЫТКА {RC}] Не удалось записать в память заказа №{ON}, ex.GetType().Name: {ExName}, ex.Message: {ExMsg}",
+                            retryCount, order.Number, ex.GetType().Name, ex.Message);
+                    }
+                }).Execute(() =>
+            {
+                // Re-reads the order by id before each attempt, so the write uses the current
+                // state.
+                var relicanedOrder = _operationService.GetOrderById(order.Id);
+
+                _operationService.AddOrderExternalData("somekey", "somevalue", false, relicanedOrder, _credentials);
+                
+                _logger.Information("в клоузед заказ упала вкуснятина");
+            });
+        }
+
+        /// <summary>
+        /// Logs only product items that have a non-empty marking code. Compound and service items
+        /// are skipped.
+        /// </summary>
+        private void WhatIsCommodity(IOrder order)
+        {
+            foreach (var item in order.Items)
+            {
+                if (item is IOrderProductItem productItem)
+                {
+                    if (!string.IsNullOrEmpty(productItem.CommodityMark))
+                    {
+                        _logger.Information("Заказ №{Number}, продукт {Product}, productItem.CommodityMark {Mark}", order.Number,
+                            productItem.Product?.Name, productItem.CommodityMark);
+                    }
+                }
+            }
+        }
+
+        private void CalculateTax(IOrder order)
+        {
+            decimal orderResultSumTax = GetTaxResultSum(order);
+
+            _logger.Information(
+                "{OrderNumber}:{OrderId} Сумма заказа: {ResultSum} | Сумма заказа + налог на блюда: {ResultSumTax}",
+                order.Number, order.Id, order.ResultSum, orderResultSumTax);
+        }
+        
+        /// <summary>
+        /// Adds tax on top of each product line. Compound and service items are read but not
+        /// counted.
+        /// </summary>
+        private decimal GetTaxResultSum(IOrder order)
+        {
+            decimal resultSum = default;
+            decimal totalOrderSum = default;
+            
+            foreach (var item in order.Items)
+            {
+                if (item is IOrderCompoundItem orderCompound)
+                {
+                    var firstTax = orderCompound.PrimaryComponent.TaxPercent;
+                    var secondTax = orderCompound.SecondaryComponent.TaxPercent;
+                }
+                
+                if (item is IOrderServiceItem orderServiceItem)
+                {
+                    var tax = orderServiceItem.TaxPercent;
+                }
+                
+                if (item is IOrderProductItem orderProduct)
+                {
+                    // Assigned, not accumulated: this is the current line total, and resultSum
+                    // keeps the running total.
+                    totalOrderSum = orderProduct.Price * orderProduct.Amount;
+
+                    // A null or zero tax adds the bare line total.
+                    if (orderProduct.TaxPercent is null || orderProduct.TaxPercent == 0)
+                    {
+                        _logger.Information("{OrderNumber}:{OrderId} - {Prod} не имеет налога, для блюда сумма: {Sum}", order.Number, order.Id, orderProduct.Product.Name, totalOrderSum);
+                    }
+                    else
+                    {
+                        // Example: price 100, amount 2 and tax 10 give 200 / 100 * 10 = 20, so the
+                        // line total is 220.
+                        var vat = totalOrderSum / 100 * (decimal) orderProduct.TaxPercent;
+
+                        totalOrderSum += vat;
+                        
+                        _logger.Information("{OrderNumber}:{OrderId} - {Prod} имеет налог {VPercent}, налог составил: {Vat}, для блюда сумма: {Sum}", order.Number, order.Id, orderProduct.Product.Name, (decimal) orderProduct.TaxPercent, vat, totalOrderSum);
+                    }
+                    
+                    resultSum += totalOrderSum;
+                }
+            }
+            
+            return resultSum;
+        }
+
+        public void Dispose()
+        {
+            // Disposing removes the order subscription.
+            _subscription?.Dispose();
+            GC.SuppressFinalize(this);
+        }
+    }
+}
