@@ -1,0 +1,117 @@
+using System;
+using System.IO;
+using FrontHost;
+using LazyCache;
+using LazyCache.Providers;
+using Plugin.App.Models;
+using Plugin.App.Services.Configs;
+using Plugin.Sdk;
+using Microsoft.Extensions.Caching.Memory;
+using Serilog;
+using Xunit;
+
+namespace Plugin.Tests
+{
+    /// <summary>
+    /// Starts the plug-in on the front stand-in, drives it with the front's commands and reads
+    /// the plug-in's log.
+    /// </summary>
+    public sealed class PluginTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        private readonly StringWriter _output = new StringWriter();
+        private Front _front;
+        private SdkFactory _plugin;
+
+        [Fact]
+        public void StartSubscribesHandlersAndDisposeUnsubscribesThem()
+        {
+            Start("order", "scan 1 4600000000");
+            Assert.Contains("iiko-sdk-v8 0.4.1.0 started", Log());
+            Assert.Contains("barcode: 4600000000", Log());
+
+            _plugin.Dispose();
+            _plugin = null;
+            _front.Execute("scan 1 4600000001");
+
+            Assert.DoesNotContain("4600000001", Log());
+        }
+
+        [Fact]
+        public void ScannedBarcodeIsLoggedByKindAndNeverHandled()
+        {
+            Start("order", "scan 1 0104600000000021ab", "scan 1 0104600000000000", "scan 1 4600000000", "scan 1");
+
+            Assert.Contains("(Точно честный знак) barcode: 0104600000000021ab", Log());
+            Assert.Contains("(Возможно это честный знак) barcode: 0104600000000000", Log());
+            Assert.Contains("] OnBarcodeScanned barcode: 4600000000", Log());
+            Assert.Contains("[ERR] Object reference not set", Log());
+            Assert.Equal(4, _output.ToString().Split(new[] { "Scan handled: False" }, StringSplitOptions.None).Length - 1);
+        }
+
+        [Fact]
+        public void MarkedItemIsLoggedOnOrderUpdate()
+        {
+            Start("order", "item 1 Milk 100 1 - 0104600000000021ab", "item 1 Bread 50 1");
+
+            Assert.Contains("Заказ №1, продукт Milk, productItem.CommodityMark 0104600000000021ab", Log());
+            Assert.DoesNotContain("продукт Bread", Log());
+        }
+
+        [Fact]
+        public void ConfigIsTheSavedOneElseTheBaseOneElseTheDefault()
+        {
+            Start();
+            Assert.True(NewConfigService().Get().DarkMode);
+
+            File.WriteAllText(Path.Combine(_front.ConfigsFolder, "base.iiko_sdk_v8_config.xml"),
+                "<TestSdkConfig><DarkMode>false</DarkMode></TestSdkConfig>");
+            Assert.False(NewConfigService().Get().DarkMode);
+
+            NewConfigService().Save(new TestSdkConfig { DarkMode = true });
+            Assert.True(NewConfigService().Get().DarkMode);
+        }
+
+        [Fact]
+        public void PaymentProcessorRefusedByTheLicenceIsLoggedAndTheStartGoesOn()
+        {
+            Start("order", "scan 1 4600000000");
+
+            Assert.Contains("Payment processor TestPaymentProcessor wasn't registered.", Log());
+            Assert.Contains("barcode: 4600000000", Log());
+        }
+
+        public void Dispose()
+        {
+            _plugin?.Dispose();
+            Directory.Delete(_folder, true);
+        }
+
+        private void Start(params string[] commands)
+        {
+            _front = new Front(_folder, new StringReader(""), _output);
+            _plugin = new SdkFactory();
+            foreach (var command in commands)
+            {
+                _front.Execute(command);
+            }
+        }
+
+        private TestSdkConfigurationService NewConfigService()
+        {
+            return new TestSdkConfigurationService(_front,
+                new CachingService(new MemoryCacheProvider(new MemoryCache(new MemoryCacheOptions()))),
+                new LoggerConfiguration().CreateLogger());
+        }
+
+        private string Log()
+        {
+            using (var stream = new FileStream(Path.Combine(_front.DataStorageFolder, "iiko-sdk-v8.log"), FileMode.Open,
+                       FileAccess.Read, FileShare.ReadWrite))
+            using (var reader = new StreamReader(stream))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+    }
+}
