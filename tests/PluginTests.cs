@@ -1,11 +1,13 @@
 using System;
 using System.IO;
+using System.Threading;
 using FrontHost;
 using LazyCache;
 using LazyCache.Providers;
 using Plugin.App.Models;
 using Plugin.App.Services.Configs;
 using Plugin.Sdk;
+using Resto.Front.Api.Data.Orders;
 using Microsoft.Extensions.Caching.Memory;
 using Serilog;
 using Xunit;
@@ -22,6 +24,7 @@ namespace Plugin.Tests
         private readonly StringWriter _output = new StringWriter();
         private Front _front;
         private SdkFactory _plugin;
+        private string _answers = "";
 
         [Fact]
         public void StartSubscribesHandlersAndDisposeUnsubscribesThem()
@@ -81,6 +84,62 @@ namespace Plugin.Tests
             Assert.Contains("barcode: 4600000000", Log());
         }
 
+        [Fact]
+        public void OrderUpdateLogsTheSumWithTaxOnProducts()
+        {
+            Start("order", "item 1 Tea 100 2 10", "item 1 Bread 50 1 -");
+
+            Assert.Contains("Сумма заказа: 250 | Сумма заказа + налог на блюда: 270", Log());
+        }
+
+        [Fact]
+        public void ExternalDataIsWrittenOnceSavedAndWhenTheOrderCloses()
+        {
+            Start("order", "item 1 Tea 100 1", "show 1");
+            Assert.Contains("data somekey = somevalue", _output.ToString());
+            Assert.Contains("В заказ №1 записаны внешние данные", Log());
+            Assert.DoesNotContain("в клоузед заказ упала вкуснятина", Log());
+
+            _front.Execute("close 1");
+
+            Assert.Contains("в клоузед заказ упала вкуснятина", Log());
+        }
+
+        [Fact]
+        public void UserSessionChangeLogsTheUsers()
+        {
+            Start("session Cashier open");
+
+            Assert.Contains("UserName: Cashier, IsSessionOpen: true", Log());
+            Assert.Contains("UserName: Admin, IsSessionOpen: false", Log());
+        }
+
+        [Fact]
+        public void DejavooButtonPaysTheChosenOrderInFullAndAnEmptyChoicePaysNone()
+        {
+            _answers = "\n2\n\n";
+            Start("order", "item 1 Tea 100 2", "order", "item 2 Bread 50 1", "button Dejavoo", "button Dejavoo");
+            for (var i = 0; i < 100 && _front.GetOrders()[1].Status != OrderStatus.Closed; i++)
+            {
+                Thread.Sleep(100);
+            }
+
+            _front.Execute("show 1");
+            _front.Execute("show 2");
+            Assert.Contains("Order 1: New, sum 200\n  item Tea 100 x 2, tax , mark \n  data", _output.ToString());
+            Assert.Contains("Order 2: Closed, sum 50", _output.ToString());
+            Assert.Contains("payment Card 50 {", _output.ToString());
+            Assert.Contains("\"TransType\": \"Credit\"", _output.ToString());
+        }
+
+        [Fact]
+        public void KeyboardTestButtonReachesTheViewService()
+        {
+            Start("button Keyboard test");
+
+            Assert.Contains("ViewService.ShowKeyboardTestWindow", Log());
+        }
+
         public void Dispose()
         {
             _plugin?.Dispose();
@@ -89,7 +148,7 @@ namespace Plugin.Tests
 
         private void Start(params string[] commands)
         {
-            _front = new Front(_folder, new StringReader(""), _output);
+            _front = new Front(_folder, new StringReader(_answers), _output);
             _plugin = new SdkFactory();
             foreach (var command in commands)
             {

@@ -82,7 +82,9 @@ namespace FrontHost
                     _userSessionChanged.OnNext(_users.ToList());
                     return;
                 case "button":
-                    _buttons[line.Substring(line.IndexOf("button", StringComparison.Ordinal) + 6).Trim()]((this, null));
+                    var caption = line.Substring(line.IndexOf("button", StringComparison.Ordinal) + 6).Trim();
+                    if (_buttons.TryGetValue(caption, out var callback)) callback((this, null));
+                    else _output.WriteLine($"No button {caption}; the buttons: {string.Join(", ", _buttons.Keys)}");
                     return;
             }
 

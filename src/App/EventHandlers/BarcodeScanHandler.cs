@@ -32,7 +32,9 @@ namespace Plugin.App.EventHandlers
 
             _subscription = new CompositeDisposable
             {
-                _notificationService.OrderEditBarcodeScanned.Subscribe(OnBarcodeScanned)
+                Constants.ChestnyZnakTestsEnabled
+                    ? _notificationService.OrderEditBarcodeScanned.Subscribe(OnBarcodeScanned)
+                    : Disposable.Empty
             };
         }
         

@@ -35,13 +35,29 @@ namespace Plugin.App.EventHandlers
             _subscription = new CompositeDisposable();
             
             // Only updates are handled. Created and removed orders are ignored.
-            _subscription.Add(_notificationService.OrderChanged.Where(
-                args => args.EventType == EntityEventType.Updated).Select(args => args.Entity).Subscribe(WhatIsCommodity));
+            var updatedOrders = _notificationService.OrderChanged.Where(
+                args => args.EventType == EntityEventType.Updated).Select(args => args.Entity);
+            if (Constants.ChestnyZnakTestsEnabled) _subscription.Add(updatedOrders.Subscribe(WhatIsCommodity));
+            if (Constants.LogicTaxEnabled) _subscription.Add(updatedOrders.Subscribe(CalculateTax));
+            if (Constants.LogicExtDataToClosedOrderEnabled) _subscription.Add(updatedOrders.Where(order => order.Status == OrderStatus.Closed).Subscribe(ChangeClosedOrderData));
+            if (Constants.SafeExternalDataTests) _subscription.Add(updatedOrders.Subscribe(SafeExtData));
+            if (Constants.UserSessionChangedTests) _subscription.Add(_notificationService.UserSessionChanged.Subscribe(UserSessionChanged));
         }
 
+        /// <summary>
+        /// Writes once and logs a failure instead of throwing, so the subscription goes on.
+        /// </summary>
         private void SafeExtData(IOrder order)
         {
-            
+            try
+            {
+                _operationService.AddOrderExternalData("somekey", "somevalue", false, order, _credentials);
+                _logger.Information("В заказ №{Number} записаны внешние данные", order.Number);
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(ex, ex.Message);
+            }
         }
 
         private void UserSessionChanged(IReadOnlyList<IUser> list)

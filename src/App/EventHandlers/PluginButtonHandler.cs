@@ -35,6 +35,8 @@ public sealed class PluginButtonHandler : IEventsHandler, IDisposable
         _credentials = credentials;
         _logger = logger;
         _subscription = new CompositeDisposable();
+        if (Constants.DejavooSilentPayEnabled) _subscription.Add(PluginContext.Integration.AddPluginsMenuButton("Dejavoo", DejavooSilentPay));
+        if (Constants.KeyboardTestEnabled) _subscription.Add(PluginContext.Integration.AddPluginsMenuButton("Keyboard test", OnTestButtonCallBack));
     }
 
     /// <summary>
@@ -45,15 +47,13 @@ public sealed class PluginButtonHandler : IEventsHandler, IDisposable
         try
         {
             // Получаем заказы и выводим окно выбора заказа для платежа
-            var activeOrders = _operations.GetOrders().Where(o => o.Status <= OrderStatus.Bill);
+            var activeOrders = _operations.GetOrders().Where(o => o.Status <= OrderStatus.Bill).ToList();
             // ShowChooserPopup returns the chosen position in this list, or a negative value when
             // nothing is picked, so the order is looked up by index in the same sequence.
             int selectedOrderIndex = arg.ViewManager.ShowChooserPopup("Выбери номер заказа", activeOrders.Select(x => x.Number.ToString()).ToList());
             if (selectedOrderIndex >= 0)
             {
-                // The query over GetOrders runs again here, so the index only matches if the open
-                // orders have not changed since the popup was shown.
-                var selectedOrder = activeOrders.ElementAt(selectedOrderIndex);
+                var selectedOrder = activeOrders[selectedOrderIndex];
                 // Пример данных для выполнения оплаты, их можно изменить в Keyboard
                 var paymentData = new
                 {
