@@ -68,9 +68,8 @@ namespace Plugin.Sdk
                 _container.Resolve(processorType);
             }
 
-            _logger.Information("{Project} {Version} started",
-                _container.Resolve<IGeneralConstantsService>().ProjectName,
-                _container.Resolve<IGeneralConstantsService>().ReleaseVersion);
+            var constants = _container.Resolve<IGeneralConstantsService>();
+            _logger.Information("{Project} {Version} started", constants.ProjectName, constants.ReleaseVersion);
         }
 
         public void Dispose()

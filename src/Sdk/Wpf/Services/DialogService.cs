@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -28,23 +29,35 @@ namespace Plugin.Sdk.Wpf.Services
 
         /// <summary>
         /// Runs the window on a thread of its own, as WPF needs an STA thread whatever thread the
-        /// front calls from, and returns when it closes.
+        /// front calls from, and returns when it closes. A failure there is rethrown to the caller.
         /// </summary>
         public void ShowDialog<TViewModel>(ProcessAttachingType attachingType, Rect screen, params Parameter[] parameters)
             where TViewModel : class
         {
+            Exception error = null;
             var thread = new Thread(() =>
             {
-                var routerScreen = new AppRouterScreen();
-                var viewModel = _scope.Resolve<TViewModel>(
-                    parameters.Append(new TypedParameter(typeof(IScreen), routerScreen)));
-                var content = _scope.Resolve<IView<TViewModel>>().CreateContent(viewModel);
-                routerScreen.View = CreateWindow(content, attachingType, screen);
-                routerScreen.View.ShowDialog();
+                try
+                {
+                    var routerScreen = new AppRouterScreen();
+                    var viewModel = _scope.Resolve<TViewModel>(
+                        parameters.Append(new TypedParameter(typeof(IScreen), routerScreen)));
+                    var content = _scope.Resolve<IView<TViewModel>>().CreateContent(viewModel);
+                    routerScreen.View = CreateWindow(content, attachingType, screen);
+                    routerScreen.View.ShowDialog();
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             thread.Join();
+            if (error != null)
+            {
+                ExceptionDispatchInfo.Capture(error).Throw();
+            }
         }
 
         /// <summary>
