@@ -93,7 +93,7 @@ namespace Plugin.Tests
         }
 
         [Fact]
-        public void ExternalDataIsWrittenOnceSavedAndWhenTheOrderCloses()
+        public void ExternalDataIsSavedOnUpdateAndWrittenWhenTheOrderCloses()
         {
             Start("order", "item 1 Tea 100 1", "show 1");
             Assert.Contains("data somekey = somevalue", _output.ToString());

@@ -43,8 +43,8 @@ namespace Plugin.Sdk
                 .SingleInstance();
 
             // Services, view models and views, under their interfaces, themselves and an abstract
-            // base such as BaseConfigurationService<T>. Types that cannot load (WPF under Mono)
-            // are left out by the scan.
+            // base such as BaseConfigurationService<T>. The scans load every type of the assembly,
+            // so none may need WPF to load: WPF objects are kept in object fields.
             builder.RegisterAssemblyTypes(assembly)
                 .Where(type => Regex.IsMatch(type.Namespace ?? "", @"\.(Services|ViewModels|Views)\b"))
                 .AsImplementedInterfaces()
@@ -61,6 +61,7 @@ namespace Plugin.Sdk
             _container = builder.Build();
             _logger = _container.Resolve<ILogger>();
 
+            // A payment processor registers with the front when it is resolved.
             foreach (var processorType in _container.ComponentRegistry.Registrations
                          .Select(registration => registration.Activator.LimitType)
                          .Where(typeof(IPaymentProcessor).IsAssignableFrom))
