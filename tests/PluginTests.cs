@@ -25,6 +25,7 @@ namespace Plugin.Tests
         private Front _front;
         private SdkFactory _plugin;
         private string _answers = "";
+        private string _commandBeforeAnswer;
 
         [Fact]
         public void StartSubscribesHandlersAndDisposeUnsubscribesThem()
@@ -118,15 +119,18 @@ namespace Plugin.Tests
         public void DejavooButtonPaysTheChosenOrderInFullAndAnEmptyChoicePaysNone()
         {
             _answers = "\n2\n\n";
-            Start("order", "item 1 Tea 100 2", "order", "item 2 Bread 50 1", "button Dejavoo", "button Dejavoo");
+            Start("order", "item 1 Tea 100 2", "order", "item 2 Bread 50 1", "button Dejavoo", "show 1");
+            Assert.Contains("Order 1: New, sum 200\n  item Tea 100 x 2, tax , mark \n  data", _output.ToString());
+
+            // Order 1 closes while the chooser waits; order 2, as chosen, is still the one paid.
+            _commandBeforeAnswer = "close 1";
+            _front.Execute("button Dejavoo");
             for (var i = 0; i < 100 && _front.GetOrders()[1].Status != OrderStatus.Closed; i++)
             {
                 Thread.Sleep(100);
             }
 
-            _front.Execute("show 1");
             _front.Execute("show 2");
-            Assert.Contains("Order 1: New, sum 200\n  item Tea 100 x 2, tax , mark \n  data", _output.ToString());
             Assert.Contains("Order 2: Closed, sum 50", _output.ToString());
             Assert.Contains("payment Card 50 {", _output.ToString());
             Assert.Contains("\"TransType\": \"Credit\"", _output.ToString());
@@ -148,7 +152,7 @@ namespace Plugin.Tests
 
         private void Start(params string[] commands)
         {
-            _front = new Front(_folder, new StringReader(_answers), _output);
+            _front = new Front(_folder, new AnswerReader(this), _output);
             _plugin = new SdkFactory();
             foreach (var command in commands)
             {
@@ -161,6 +165,28 @@ namespace Plugin.Tests
             return new TestSdkConfigurationService(_front,
                 new CachingService(new MemoryCacheProvider(new MemoryCache(new MemoryCacheOptions()))),
                 new LoggerConfiguration().CreateLogger());
+        }
+
+        /// <summary>
+        /// Gives the answers to the front's popups; before the next one the front runs the given
+        /// command, as another terminal would.
+        /// </summary>
+        private sealed class AnswerReader : StringReader
+        {
+            private readonly PluginTests _test;
+
+            public AnswerReader(PluginTests test) : base(test._answers)
+            {
+                _test = test;
+            }
+
+            public override string ReadLine()
+            {
+                var command = _test._commandBeforeAnswer;
+                _test._commandBeforeAnswer = null;
+                if (command != null) _test._front.Execute(command);
+                return base.ReadLine();
+            }
         }
 
         private string Log()
