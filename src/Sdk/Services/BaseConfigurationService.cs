@@ -36,11 +36,11 @@ namespace Plugin.Sdk.Services
         {
             return _appCache.GetOrAdd(ConfigFileName, () =>
             {
-                foreach (var fileName in new[] { ConfigFileName, BaseConfigFileName })
+                foreach (var path in new[] { GetPath(ConfigFileName), GetPath(BaseConfigFileName) })
                 {
-                    if (File.Exists(GetPath(fileName)))
+                    if (File.Exists(path))
                     {
-                        using (var stream = File.OpenRead(GetPath(fileName)))
+                        using (var stream = File.OpenRead(path))
                         {
                             return (T) new XmlSerializer(typeof(T)).Deserialize(stream);
                         }
