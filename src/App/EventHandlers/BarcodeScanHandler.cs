@@ -43,7 +43,7 @@ namespace Plugin.App.EventHandlers
         /// as handled.
         /// </summary>
         private bool OnBarcodeScanned(
-            (string arg1, IOrder arg2, IOperationService arg3, IViewManager arg4) arg)
+            (string Barcode, IOrder Order, IOperationService Operations, IViewManager ViewManager) arg)
         {
             // A null barcode throws on StartsWith and ends up in the catch, where it is logged.
             try
@@ -51,17 +51,17 @@ namespace Plugin.App.EventHandlers
                 // Heuristic only: a leading "01" with "21" anywhere in the string counts as a
                 // marking code. The "21" may appear at any position, so some ordinary barcodes
                 // also match.
-                if (arg.arg1.StartsWith("01") && arg.arg1.Contains("21"))
+                if (arg.Barcode.StartsWith("01") && arg.Barcode.Contains("21"))
                 {
-                   _logger.Information("{Method} (Точно честный знак) barcode: {Bar}", nameof(OnBarcodeScanned), arg.arg1);
+                    _logger.Information("{Method} (Точно честный знак) barcode: {Bar}", nameof(OnBarcodeScanned), arg.Barcode);
                 }
-                else if (arg.arg1.StartsWith("01"))
+                else if (arg.Barcode.StartsWith("01"))
                 {
-                    _logger.Information("{Method} (Возможно это честный знак) barcode: {Bar}", nameof(OnBarcodeScanned), arg.arg1);
+                    _logger.Information("{Method} (Возможно это честный знак) barcode: {Bar}", nameof(OnBarcodeScanned), arg.Barcode);
                 }
                 else
                 {
-                    _logger.Information("{Method} barcode: {Bar}", nameof(OnBarcodeScanned), arg.arg1);
+                    _logger.Information("{Method} barcode: {Bar}", nameof(OnBarcodeScanned), arg.Barcode);
                 }
                 
                 return false;
