@@ -93,9 +93,9 @@ namespace Plugin.App.EventHandlers
             {
                 // Re-reads the order by id before each attempt, so the write uses the current
                 // state.
-                var relicanedOrder = _operationService.GetOrderById(order.Id);
+                var reloadedOrder = _operationService.GetOrderById(order.Id);
 
-                _operationService.AddOrderExternalData("somekey", "somevalue", false, relicanedOrder, _credentials);
+                _operationService.AddOrderExternalData("somekey", "somevalue", false, reloadedOrder, _credentials);
                 
                 _logger.Information("в клоузед заказ упала вкуснятина");
             });
@@ -136,7 +136,7 @@ namespace Plugin.App.EventHandlers
         private decimal GetTaxResultSum(IOrder order)
         {
             decimal resultSum = default;
-            decimal totalOrderSum = default;
+            decimal itemSum = default;
             
             foreach (var item in order.Items)
             {
@@ -153,27 +153,25 @@ namespace Plugin.App.EventHandlers
                 
                 if (item is IOrderProductItem orderProduct)
                 {
-                    // Assigned, not accumulated: this is the current line total, and resultSum
-                    // keeps the running total.
-                    totalOrderSum = orderProduct.Price * orderProduct.Amount;
+                    itemSum = orderProduct.Price * orderProduct.Amount;
 
                     // A null or zero tax adds the bare line total.
                     if (orderProduct.TaxPercent is null || orderProduct.TaxPercent == 0)
                     {
-                        _logger.Information("{OrderNumber}:{OrderId} - {Prod} не имеет налога, для блюда сумма: {Sum}", order.Number, order.Id, orderProduct.Product.Name, totalOrderSum);
+                        _logger.Information("{OrderNumber}:{OrderId} - {Prod} не имеет налога, для блюда сумма: {Sum}", order.Number, order.Id, orderProduct.Product.Name, itemSum);
                     }
                     else
                     {
                         // Example: price 100, amount 2 and tax 10 give 200 / 100 * 10 = 20, so the
                         // line total is 220.
-                        var vat = totalOrderSum / 100 * (decimal) orderProduct.TaxPercent;
+                        var vat = itemSum / 100 * (decimal) orderProduct.TaxPercent;
 
-                        totalOrderSum += vat;
+                        itemSum += vat;
                         
-                        _logger.Information("{OrderNumber}:{OrderId} - {Prod} имеет налог {VPercent}, налог составил: {Vat}, для блюда сумма: {Sum}", order.Number, order.Id, orderProduct.Product.Name, (decimal) orderProduct.TaxPercent, vat, totalOrderSum);
+                        _logger.Information("{OrderNumber}:{OrderId} - {Prod} имеет налог {VPercent}, налог составил: {Vat}, для блюда сумма: {Sum}", order.Number, order.Id, orderProduct.Product.Name, orderProduct.TaxPercent, vat, itemSum);
                     }
                     
-                    resultSum += totalOrderSum;
+                    resultSum += itemSum;
                 }
             }
             
