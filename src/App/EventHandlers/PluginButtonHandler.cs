@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.Data.Payments;
+using Resto.Front.Api.Data.Security;
 using Resto.Front.Api.Extensions;
 using Resto.Front.Api.UI;
 using Plugin.App.Interfaces;
@@ -26,9 +27,9 @@ public sealed class PluginButtonHandler : IEventsHandler, IDisposable
     private readonly IOperationService _operations;
     private readonly IViewService _viewService;
     private readonly ILogger _logger;
-    private readonly Resto.Front.Api.Data.Security.ICredentials _credentials;
+    private readonly ICredentials _credentials;
 
-    public PluginButtonHandler(IOperationService operations, IViewService viewService, Resto.Front.Api.Data.Security.ICredentials credentials, ILogger logger)
+    public PluginButtonHandler(IOperationService operations, IViewService viewService, ICredentials credentials, ILogger logger)
     {
         _operations = operations;
         _viewService = viewService;
@@ -40,7 +41,7 @@ public sealed class PluginButtonHandler : IEventsHandler, IDisposable
     }
 
     /// <summary>
-    /// Обратный вызов по нажатию на тестовуюкнопку
+    /// Обратный вызов по нажатию на тестовую кнопку
     /// </summary>
     private void DejavooSilentPay((IViewManager ViewManager, IReceiptPrinter Printer) arg)
     {
@@ -116,7 +117,7 @@ public sealed class PluginButtonHandler : IEventsHandler, IDisposable
     }
 
     /// <summary>
-    /// Обратный вызов по нажатию на тестовуюкнопку
+    /// Обратный вызов по нажатию на тестовую кнопку
     /// </summary>
     private void OnTestButtonCallBack((IViewManager ViewManager, IReceiptPrinter Printer) arg)
     {
